@@ -1,0 +1,13 @@
+using Assets.Code.Model;
+using UnityEngine;
+
+namespace Assets.Code.Data
+{
+    [CreateAssetMenu]
+    public class DataTrainCard : ScriptableObject
+    {
+        public CardColor Color;
+        public Sprite Sprite;
+        public Vector2 UV;
+    }
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using Steamworks;
+using Assets.Code.Manager;
+
+/// <summary>
+/// No members; attaching it does nothing.
+/// </summary>
+public class SteamUserTest : MonoBehaviour {
+    
+}
