@@ -208,6 +208,19 @@ namespace Tests
             NoErrors();
         }
 
+        // A press on a deck whose colour the selected route lacks takes no card; its release changes nothing.
+        [Fact]
+        public void ClaimRoute_ReleaseOnADeckThatGaveNoCard_KeepsTheRoute()
+        {
+            MyTurn();
+            Hand(Me, CardColor.Blue);
+            Do("tap Path_Denver_Chicago");
+            Until(() => Game.State == GameState.PathSelected, 5);
+            Do("press WagonDeck_Blue", "release WagonDeck_Blue", "wait 1");
+            Assert.Equal(GameState.PathSelected, Game.State);
+            NoErrors();
+        }
+
         // ------------------------------------------------------------ job 12
 
         [Fact]
@@ -370,6 +383,9 @@ namespace Tests
             }
             HostRunner.Run(2f);
             Assert.NotNull(HostRunner.Find("Winners" + winners.Split(',').Length));
+            // Quitting on the game-over screen does not save the finished game again.
+            Application.Quit();
+            Assert.False(File.Exists(SavePath));
             NoErrors();
         }
 

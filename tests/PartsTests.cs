@@ -48,6 +48,13 @@ namespace Tests
             Assert.Equal(0.95f, HostRunner.Find("SoundFXMinus").transform.localScale.x, 2);
             Do("release SoundFXMinus");
             Assert.Equal(1f, HostRunner.Find("SoundFXMinus").transform.localScale.x, 2);
+            // A toggle switched off by its own click ends shrunk and half faded, past the press animation's restore.
+            EngineHost.RegisterScene("ToggleScene", () => Build.Toggle(Build.Canvas("Canvas").transform, "Switch", isOn: true));
+            SceneManager.LoadScene("ToggleScene");
+            HostRunner.Run(0.2f);
+            Do("click Switch", "wait 1");
+            Assert.Equal(0.75f, HostRunner.Find("Switch").transform.localScale.x, 2);
+            Assert.Equal(0.5f, Get<Image>("Switch").color.a, 2);
             NoErrors();
         }
 

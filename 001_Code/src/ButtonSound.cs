@@ -119,7 +119,9 @@ public class ButtonSound : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     void OnToggleChanged(bool isOn)
     {
         // The on state returns to full scale and opacity; the off state shrinks to 0.75 and fades
-        // to half.
+        // to half. The press animation is completed first, so its longer restore cannot undo them.
+        selectable.transform.DOKill(true);
+        selectable.targetGraphic.DOKill(true);
         if (isOn)
         {
             // SET ON

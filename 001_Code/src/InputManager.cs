@@ -250,7 +250,8 @@ public class InputManager : MonoBehaviour
     public void OnPointerUp_WagonDeck(BaseEventData baseEventData, CardColor cardColor)
     {
         PointerEventData pointerEventData = baseEventData as PointerEventData;
-        if (pointerEventData.button != PointerEventData.InputButton.Left)
+        // Without a card taken on the press (dragging was not allowed), the release does nothing.
+        if (pointerEventData.button != PointerEventData.InputButton.Left || SelectedCardColor == null)
             return;
 
         Cursor.visible = true;

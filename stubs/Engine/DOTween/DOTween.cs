@@ -61,6 +61,13 @@ namespace DG.Tweening
             return tween;
         }
 
+        public static int Kill(object targetOrId, bool complete = false)
+        {
+            var found = tweens.Where(t => t.active && t.sequenceParent == null && (Equals(t.target, targetOrId) || Equals(t.id, targetOrId))).ToList();
+            foreach (Tween t in found) t.Kill(complete);
+            return found.Count;
+        }
+
         public static bool IsTweening(object targetOrId)
         {
             return tweens.Any(t => t.active && (Equals(t.target, targetOrId) || Equals(t.id, targetOrId)));
@@ -112,6 +119,12 @@ namespace DG.Tweening
             if (!t.active || t.sequenceParent != null) return t;
             t.loops = loops == 0 ? 1 : loops < 0 ? -1 : loops;
             t.loopType = loopType;
+            return t;
+        }
+
+        public static T SetId<T>(this T t, object id) where T : Tween
+        {
+            if (t.active) t.id = id;
             return t;
         }
 

@@ -490,7 +490,7 @@ namespace Assets.Code.Manager
                 specialDataObjectiveCard.City2 = MapDataManager.Instance.City2SpecialAchievement;
                 DijkstraResolution resolutionSpecialAchievement = new DijkstraResolution();
                 List<DijkstraCell> solutionSpecialAchievement = resolutionSpecialAchievement.Compute(MapGameView.Instance.ui.PathsTrigger, specialDataObjectiveCard, true, this.CurrentPlayer);
-                if (solutionSpecialAchievement != null && solutionSpecialAchievement.Count > 0)
+                if (!this.CurrentPlayer.IsBot && solutionSpecialAchievement != null && solutionSpecialAchievement.Count > 0)
                 {
                     Debug.Log("Special achievement unlocked");
                     AchievementManager.Instance.UnlockAchievement(MapDataManager.Instance.DataAchievementSpecial);
@@ -719,7 +719,7 @@ namespace Assets.Code.Manager
 
         private void SaveGame()
         {
-            if (PersistenceManager.Instance.InitGameState != InitGameState.Tutorial)
+            if (PersistenceManager.Instance.InitGameState != InitGameState.Tutorial && this.State != GameState.GameOver)
             {
                 this.Session.ActiveTime += (int)(Time.unscaledTime - this._lastTimeSessionRefreshed);
                 this._lastTimeSessionRefreshed = Time.unscaledTime;

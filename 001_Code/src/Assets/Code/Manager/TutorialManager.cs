@@ -344,7 +344,7 @@ namespace Assets.Code.Manager
             }
 
             // Runs after the visuals are placed and may clear or replace _action for this step.
-            SpecificActionOnStep();
+            SpecificActionOnStep(step);
 
             ui.NextStepButton.gameObject.SetActive(step.NextStepOnValidator);
             ui.NextStepButton.interactable = step.NextStepOnValidator;
@@ -397,14 +397,13 @@ namespace Assets.Code.Manager
         /// Sets up per-step hooks keyed on message keys, so renaming a key in the data silently
         /// disables its behaviour here.
         /// </summary>
-        private void SpecificActionOnStep()
+        private void SpecificActionOnStep(TutorialStep step)
         {
             if(!Application.isPlaying)
             {
                 return;
             }
 
-            var step = Steps[CurrentStep];
             // Clears the previous step's action so a stale callback cannot fire on this step.
             _action = null;
 

@@ -48,11 +48,14 @@ namespace Assets.Code.Model
             if (!_isBreathing)
             {
                 _isBreathing = true;
+                // The loops of an earlier breathing were only rewound when it stopped; they go
+                // first, so they do not pile up.
+                DOTween.Kill(this);
 
                 for (int i = 0; i < Tiles.Length; i++)
                 {
                     Transform tRail = Tiles[i].transform;
-                    tRail.DOScale(tRail.localScale * 1.3f, 0.5f).SetEase(Ease.InOutCubic).SetLoops(-1, LoopType.Yoyo).SetDelay(i * 0.1f);
+                    tRail.DOScale(tRail.localScale * 1.3f, 0.5f).SetEase(Ease.InOutCubic).SetLoops(-1, LoopType.Yoyo).SetDelay(i * 0.1f).SetId(this);
                 }
             }
         }
@@ -104,6 +107,11 @@ namespace Assets.Code.Model
                     // Starts from zero and bounces back to the stored scale over 0.75 s.
                     Rail.transform.localScale = Vector3.zero;
                     Rail.transform.DOScale(targetLocalScale, 0.75f).SetEase(Ease.OutBounce);
+                }
+                else if (RailScale != Vector3.zero)
+                {
+                    // A hide may have left the rail shrunk; it is shown at once at the stored scale.
+                    Rail.transform.localScale = RailScale;
                 }
             }
         }

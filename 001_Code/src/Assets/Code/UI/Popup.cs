@@ -45,9 +45,11 @@ namespace Assets.Code.UI
             }
 
             if (ValidateByPressingEnter
+                && Visibility == Visibility.Visible
                 && Input.GetKeyUp(KeyCode.Return))
             {
-                // Enter runs the same path as clicking the confirm button.
+                // Enter runs the same path as clicking the confirm button, once the popup is fully
+                // visible, so it cannot run the action again while the popup animates.
                 Button_Clicked();
             }
         }

@@ -97,6 +97,7 @@ namespace Assets.Code.UI
         }
         public void SetVisible()
         {
+            gameObject.SetActive(true);
             SetFront();
             IsVisible = true;
             // The animator stays off while idle so it does not override positions and sorting set

@@ -1109,8 +1109,10 @@ namespace Assets.Code.View
                             seqCrown.Play();
                         }
 
-                        // The breathing is rewound so the jump scale starts from 1.
+                        // The breathing is rewound so the jump scale starts from 1, and marked
+                        // stopped so the next refresh plays it again.
                         tokenBreathing.Item2.SmoothRewind();
+                        tokenBreathing.Item1 = false;
 
                         Sequence seqToken = DOTween.Sequence();
                         seqToken.PrependInterval(0.25f);
