@@ -29,7 +29,7 @@ public class InputManager : MonoBehaviour
     private bool _hasMoved;
     private bool _wasMoving;
 
-    private bool _isSelectedCardCursorGrowing;
+    private bool _isSelectedCardCursorShrinking;
 
     /// <summary>
     /// Pointers currently down, at most one entry per pointerId; the first two drive pinch zoom.
@@ -379,15 +379,15 @@ public class InputManager : MonoBehaviour
 
             // While held still in the overview, the cursor shrinks to half size over the zoom
             // delay as a countdown to zooming in; movement grows it back.
-            if (!_isSelectedCardCursorGrowing && durationNoMove > 0.0f && GameManager.Instance.State == GameState.ZoomOut)
+            if (!_isSelectedCardCursorShrinking && durationNoMove > 0.0f && GameManager.Instance.State == GameState.ZoomOut)
             {
-                _isSelectedCardCursorGrowing = true;
+                _isSelectedCardCursorShrinking = true;
                 GameView.Instance.ui.SelectedCardCursor.DOKill();
                 GameView.Instance.ui.SelectedCardCursor.DOScale(0.5f, DragStationaryZoomDelay).SetEase(Ease.InOutCubic);
             }
-            else if (_isSelectedCardCursorGrowing && durationNoMove == 0.0f && GameManager.Instance.State == GameState.ZoomOut)
+            else if (_isSelectedCardCursorShrinking && durationNoMove == 0.0f && GameManager.Instance.State == GameState.ZoomOut)
             {
-                _isSelectedCardCursorGrowing = false;
+                _isSelectedCardCursorShrinking = false;
                 GameView.Instance.ui.SelectedCardCursor.DOKill();
                 GameView.Instance.ui.SelectedCardCursor.DOScale(1f, DragStationaryZoomDelay).SetEase(Ease.InOutCubic);
             }
@@ -418,7 +418,7 @@ public class InputManager : MonoBehaviour
                     GameView.Instance.DeselectPathTrigger();
                     CameraManager.Instance.ZoomOut();
 
-                    _isSelectedCardCursorGrowing = false;
+                    _isSelectedCardCursorShrinking = false;
                     GameView.Instance.ui.SelectedCardCursor.DOKill();
                     GameView.Instance.ui.SelectedCardCursor.DOScale(1f, DragStationaryZoomDelay).SetEase(Ease.InOutCubic);
                     yield return null;
@@ -457,25 +457,25 @@ public class InputManager : MonoBehaviour
         if (pathTrigger == null)
             return new List<PathCities>();
 
-        List<PathCities> pathcitiesPriorityMatching = new List<PathCities>();
-        List<PathCities> pathcitesUL = new List<PathCities>();
+        List<PathCities> matchingPathCities = new List<PathCities>();
+        List<PathCities> availablePathCities = new List<PathCities>();
 
         var pathCitiesUnoccupied = pathTrigger.PathsCities.FindAll(pc => pc.IsOccupied == false);
 
         // A joker on a free double route offers both segments, which leads to the choice popup on
         // release.
         if (pathTrigger != null && SelectedCardColor == CardColor.Joker && pathCitiesUnoccupied.Count == 2)
-            pathcitiesPriorityMatching = new List<PathCities>(pathTrigger.PathsCities);
+            matchingPathCities = new List<PathCities>(pathTrigger.PathsCities);
         else
         if (pathTrigger != null && SelectedCardColor == CardColor.Joker && pathCitiesUnoccupied.Count == 1)
-            pathcitiesPriorityMatching = pathCitiesUnoccupied;
+            matchingPathCities = pathCitiesUnoccupied;
         else
         if (pathTrigger != null && SelectedCardColor != CardColor.Joker)
-            pathcitiesPriorityMatching = pathTrigger.PathsCities.FindAll(pc => pc.Color == SelectedCardColor && pc.IsOccupied == false);
+            matchingPathCities = pathTrigger.PathsCities.FindAll(pc => pc.Color == SelectedCardColor && pc.IsOccupied == false);
 
         bool notOccupiedByPlayer = !pathTrigger.PathsCities.Exists(pc => pc.Occupied == GameManager.Instance.CurrentPlayer);
 
-        foreach (var p in pathcitiesPriorityMatching)
+        foreach (var p in matchingPathCities)
         {
             // Train count is checked against the first segment's length; segments of one route are
             // assumed equal in length.
@@ -485,11 +485,11 @@ public class InputManager : MonoBehaviour
             if (p != null && (SelectedCardColor == CardColor.Joker || p.Color == SelectedCardColor))
             {
                 if (notOccupiedByPlayer && enoughTrains && enoughCards)
-                    pathcitesUL.Add(p);
+                    availablePathCities.Add(p);
             }
         }
 
-        return pathcitesUL;
+        return availablePathCities;
     }
 
     /// <summary>
@@ -539,15 +539,13 @@ public class InputManager : MonoBehaviour
         Ray ray = CameraManager.Instance.Camera.ScreenPointToRay(GetCursorPosition(pointerEventData));
 
         // The first hit tagged Path in the returned order is used, not necessarily the nearest.
-        var hit = Physics.RaycastAll(ray);
+        var hits = Physics.RaycastAll(ray);
 
-        foreach (RaycastHit raycastHit in hit)
+        foreach (RaycastHit raycastHit in hits)
         {
             if (raycastHit.transform.tag == "Path")
             {
-                var path = raycastHit.transform.GetComponentInParent<PathTrigger>();
-
-                return path;
+                return raycastHit.transform.GetComponentInParent<PathTrigger>();
             }
         }
 

@@ -30,7 +30,7 @@ namespace Assets.Code.Manager
         public float DeltaYZoomIn = -40;
         public Vector2 SpeedCamera = new Vector2(0.03f, 0.1f);
 
-        private Vector3 _initalCameraPosition = Vector3.zero;
+        private Vector3 _initialCameraPosition = Vector3.zero;
 
         [Header("Bounding Area")]
         public bool BoundInArea = true;
@@ -242,7 +242,7 @@ namespace Assets.Code.Manager
         {
             // Move offsets from this anchor rather than adding to the current position, so call
             // this at the start of every drag.
-            _initalCameraPosition = Camera.transform.transform.position;
+            _initialCameraPosition = Camera.transform.position;
         }
 
         private Vector3 ClampPosition(Vector3 position)
@@ -267,14 +267,14 @@ namespace Assets.Code.Manager
                 var fixHeight = (float)Screen.width / (float)Screen.height / (1024f / 768f);
                 // The delta is normalised by screen size. A full-width drag moves SpeedCamera.x ×
                 // fixHeight units.
-                var newPos = _initalCameraPosition + new Vector3(deltaPosition.x / Screen.width * SpeedCamera.x * fixHeight, 0, deltaPosition.y / Screen.height * SpeedCamera.y);
+                var newPos = _initialCameraPosition + new Vector3(deltaPosition.x / Screen.width * SpeedCamera.x * fixHeight, 0, deltaPosition.y / Screen.height * SpeedCamera.y);
 
                 newPos = ClampPosition(newPos);
 
                 // The last clamped step is kept as the per-frame velocity that Update continues.
-                _inertia = newPos - Camera.transform.transform.position;
+                _inertia = newPos - Camera.transform.position;
 
-                Camera.transform.transform.position = newPos;
+                Camera.transform.position = newPos;
             }
         }
 
@@ -282,13 +282,13 @@ namespace Assets.Code.Manager
         {
             if (this.enabled && Camera.main != null)
             {
-                var zoomInPreset = GetZoomOutPreset(mapCameraManager);
+                var zoomOutPreset = GetZoomOutPreset(mapCameraManager);
 
-                if (zoomInPreset != null)
+                if (zoomOutPreset != null)
                 {
-                    Camera.transform.position = zoomInPreset.Position;
-                    Camera.transform.rotation = UnityEngine.Quaternion.Euler(zoomInPreset.Rotation);
-                    Camera.orthographicSize = zoomInPreset.FOV;
+                    Camera.transform.position = zoomOutPreset.Position;
+                    Camera.transform.rotation = UnityEngine.Quaternion.Euler(zoomOutPreset.Rotation);
+                    Camera.orthographicSize = zoomOutPreset.FOV;
                 }
             }
         }
@@ -313,9 +313,7 @@ namespace Assets.Code.Manager
                 return null;
             }
 
-            var zoomInPreset = IsWide() ? mapCameraManager.ZoomOutPresetWide : mapCameraManager.ZoomOutPresetDefault;
-
-            return zoomInPreset;
+            return IsWide() ? mapCameraManager.ZoomOutPresetWide : mapCameraManager.ZoomOutPresetDefault;
         }
     }
 }
