@@ -226,7 +226,7 @@ namespace Assets.Code.Manager
                 cardColor = (CardColor)Session.TrainCardsPile.FindRandomAndRemove();
             }
 
-            DataTrainCard trainCard = DataManager.Instance.DataTrainCards.Find(dtc => (int)dtc.Color == (int)cardColor);
+            DataTrainCard trainCard = DataManager.Instance.DataTrainCards.Find(dtc => dtc.Color == cardColor);
             Debug.LogFormat("{0} draw a {1} wagon card", CurrentPlayer.DataPlayer.name, cardColor);
             return trainCard;
         }
@@ -691,17 +691,17 @@ namespace Assets.Code.Manager
 
         public void DebugGameOver()
         {
-            var scoreBonus = 1;
+            var winnersLeft = 1;
             List<Player> bestPlayers = new List<Player>();
             foreach (var player in this.Session.Players)
             {
-                if (scoreBonus > 0)
+                if (winnersLeft > 0)
                 {
                     player.Winner = true;
                     player.CountTrain = 1;
                     bestPlayers.Add(player);
                 }
-                scoreBonus--;
+                winnersLeft--;
             }
             this.ShowWinners(bestPlayers);
         }

@@ -44,7 +44,7 @@ namespace Assets.Code.Manager
 
         public static SoundManager Instance;
 
-        private Dictionary<string, int> _dicMultiAudioClips = new Dictionary<string, int>();
+        private Dictionary<string, int> _dicLastRandomClipIndex = new Dictionary<string, int>();
 
         private void OnEnable()
         {
@@ -137,22 +137,22 @@ namespace Assets.Code.Manager
         public void PlayRandom(string soundName, AudioClip[] audioClips, float volumeModifier=1f)
         {
             int previousIndex = -1;
-            if (_dicMultiAudioClips.ContainsKey(soundName))
+            if (_dicLastRandomClipIndex.ContainsKey(soundName))
             {
-                previousIndex = _dicMultiAudioClips[soundName];
+                previousIndex = _dicLastRandomClipIndex[soundName];
             }
             else
             {
-                _dicMultiAudioClips.Add(soundName, -1);
+                _dicLastRandomClipIndex.Add(soundName, -1);
             }
 
             // Starting from the previous index forces at least one draw; -1 on first use never
             // matches a real index.
-            int value = previousIndex;
+            int clipIndex = previousIndex;
 
-            while (value == previousIndex)
+            while (clipIndex == previousIndex)
             {
-                value = Random.Range(0, audioClips.Length);
+                clipIndex = Random.Range(0, audioClips.Length);
                 // With one clip the only index equals the previous one, so without this break the
                 // loop would never end; an empty array gives index 0 and fails on access.
                 if (audioClips.Length <= 1)
@@ -161,8 +161,8 @@ namespace Assets.Code.Manager
                 }
             }
 
-            _dicMultiAudioClips[soundName] = value;
-            Play(audioClips[value], volumeModifier);
+            _dicLastRandomClipIndex[soundName] = clipIndex;
+            Play(audioClips[clipIndex], volumeModifier);
         }
 
         public void PlayObjectiveCompleted()

@@ -125,23 +125,20 @@ namespace Assets.Code.Manager
                 TutorialStep tutoStepFromScene = MapTutorialManager.Instance.Steps.Find(s => s.Message_KEY == Steps[i].Message_KEY);
                 if(tutoStepFromScene != null)
                 {
-                    TutorialStep tutoStepScene = new TutorialStep();
-                    // Keeps a reference rather than a copy, so the Masks and Validator assignments
-                    // below also change the scene's step object.
-                    tutoStepScene = tutoStepFromScene;
-
+                    // The scene's step object itself is used, not a copy, so the Masks and
+                    // Validator assignments below also change it.
                     List<TutorialStep.TutorialMask> masks = new List<TutorialStep.TutorialMask>();
 
-                    masks.AddRange(tutoStepScene.Masks);
+                    masks.AddRange(tutoStepFromScene.Masks);
                     masks.AddRange(Steps[i].Masks);
 
                     // A validator set here takes priority over the scene's one.
                     if(Steps[i].Validator != null)
                     {
-                        tutoStepScene.Validator = Steps[i].Validator;
+                        tutoStepFromScene.Validator = Steps[i].Validator;
                     }
 
-                    Steps[i] = tutoStepScene;
+                    Steps[i] = tutoStepFromScene;
                     Steps[i].Masks = masks.ToArray();
                 }
             }
@@ -286,8 +283,7 @@ namespace Assets.Code.Manager
                 else
                 {
                     arrowRect = ui.Arrows[i].rectTransform;
-                    var arrow = ui.Arrows[i];
-                    arrow.color = stepArrow.Color;
+                    ui.Arrows[i].color = stepArrow.Color;
                 }
 
                 arrowRect.gameObject.SetActive(true);
