@@ -86,7 +86,7 @@ namespace Assets.Code.UI
             // Linear map from count to height: 0 cards sits at MinDeltaY and MaxQuantity cards at
             // MaxDeltaY, e.g. with MaxDeltaY 0.73 and 11 cards max, 5 cards gives -0.37 + 5/11 *
             // 1.1 = 0.13. Counts above MaxQuantity go past MaxDeltaY, since nothing clamps them.
-            ui.Card.transform.localPosition = new Vector3(0, MinDeltaY + (((float)quantity) / MaxQuantity * (MaxDeltaY - MinDeltaY)), 0);
+            ui.Card.transform.localPosition = new Vector3(0, MinDeltaY + (quantity / MaxQuantity * (MaxDeltaY - MinDeltaY)), 0);
         }
 
         public void SetInvisible()

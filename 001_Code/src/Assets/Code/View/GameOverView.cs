@@ -163,15 +163,15 @@ namespace Assets.Code.View
                     // Players with zero objectives keep the token's scene position.
                     if (key > 0)
                     {
-                        int t = scores[key].Count - 1;
+                        int alignmentIndex = scores[key].Count - 1;
 
                         // The tie layout for the group size spreads the tokens around the anchor.
                         // The offset is scaled down and turned a quarter turn, x to y and y to -x.
-                        Vector3 delta = ui.TemplateTokenAlignments[t].Anchors[i].localPosition / 5f;
+                        Vector3 delta = ui.TemplateTokenAlignments[alignmentIndex].Anchors[i].localPosition / 5f;
 
                         // Scores above 6 share the last anchor; key 1 maps to anchor 0.
-                        int index5 = Math.Min(5, key - 1);
-                        token.position = ui.ScoreAnchors[index5].position + new Vector3(-delta.y, delta.x, 0);
+                        int anchorIndex = Math.Min(5, key - 1);
+                        token.position = ui.ScoreAnchors[anchorIndex].position + new Vector3(-delta.y, delta.x, 0);
                     }
                 }
             }

@@ -1618,11 +1618,11 @@ namespace Assets.Code.View
             Vector3 fromPosition = from.position;
             // For a RectTransform, the local origin point is used as the start or end position.
             if (from is RectTransform)
-                fromPosition = (from as RectTransform).TransformPoint(Vector3.zero);
+                fromPosition = from.TransformPoint(Vector3.zero);
 
             Vector3 toPosition = to.position;
             if (to is RectTransform)
-                toPosition = (to as RectTransform).TransformPoint(Vector3.zero);
+                toPosition = to.TransformPoint(Vector3.zero);
 
             objectToMove.transform.position = fromPosition;
             objectToMove.gameObject.SetActive(true);

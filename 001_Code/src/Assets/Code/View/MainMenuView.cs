@@ -189,8 +189,7 @@ namespace Assets.Code.View
       if (File.Exists(path))
       {
         string json = File.ReadAllText(path);
-        GameSession loadedSdk = JsonUtility.FromJson<GameSession>(json);
-        return loadedSdk;
+        return JsonUtility.FromJson<GameSession>(json);
       }
       return null;
     }
