@@ -64,7 +64,6 @@ namespace RentaBex.Common.Plugin.Manager.Random
 		public void SetSeed (int seed)
 		{
 			UnityEngine.Random.seed = seed;
-            UnityEngine.Random.seed = seed;
 		}
 
 		public float GetValue ()
