@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 20 (common plugin) and 21 (small parts).
+    // The common plugin and the small parts.
     public class PartsTests : HostTest
     {
         [Fact]
@@ -30,7 +30,7 @@ namespace Tests
             Assert.All(Enumerable.Range(0, 50).Select(i => RandomManager.GetValue(0, 3)), v => Assert.InRange(v, 0, 2));
         }
 
-        private static string[] Sounds() => AudioSource.PlayLog.Where(l => l.Contains("Button")).Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray();
+        private static string[] ButtonSounds() => AudioSource.PlayLog.Where(l => l.Contains("Button")).Select(l => l.Substring(l.IndexOf(": ") + 2)).ToArray();
 
         [Fact]
         public void ButtonSound_ClickAndToggleSounds_PressFeedback()
@@ -39,10 +39,10 @@ namespace Tests
             Do("click Options");
             AudioSource.PlayLog.Clear();
             Do("click SoundFXPlus");
-            Assert.Equal(new[] { "PlayOneShot ButtonClick" }, Sounds());
+            Assert.Equal(new[] { "PlayOneShot ButtonClick" }, ButtonSounds());
             AudioSource.PlayLog.Clear();
             Do("click French");
-            Assert.Equal(new[] { "PlayOneShot ButtonToggle" }, Sounds());
+            Assert.Equal(new[] { "PlayOneShot ButtonToggle" }, ButtonSounds());
             Assert.Equal(0.75f, HostRunner.Find("English").transform.localScale.x, 2);
             Do("press SoundFXMinus");
             Assert.Equal(0.95f, HostRunner.Find("SoundFXMinus").transform.localScale.x, 2);
@@ -78,13 +78,13 @@ namespace Tests
             Assert.Equal(0, pressed);
             Do("release Knob");
             Assert.Equal(1, pressed);
-            Assert.Equal(new[] { "PlayOneShot ButtonClick", "PlayOneShot ButtonRelease" }, Sounds());
+            Assert.Equal(new[] { "PlayOneShot ButtonClick", "PlayOneShot ButtonRelease" }, ButtonSounds());
             // Released elsewhere: the pressed knob gets the pointer up (its sound, white again) but no Pressed.
             AudioSource.PlayLog.Clear();
             Do("press Knob", "release Elsewhere");
             Assert.Equal(1, pressed);
             Assert.Equal(Color.white, knob.Targets[0].canvasRenderer.GetColor());
-            Assert.Equal(new[] { "PlayOneShot ButtonClick", "PlayOneShot ButtonRelease" }, Sounds());
+            Assert.Equal(new[] { "PlayOneShot ButtonClick", "PlayOneShot ButtonRelease" }, ButtonSounds());
             NoErrors();
         }
 

@@ -9,8 +9,8 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 6-8: map selection, setup, loading.
-    public class FlowJobTests : HostTest
+    // Map selection, setup, loading.
+    public class FlowTests : HostTest
     {
         private void StartAtMapSelection(string parameters = "{\"NeedToPlayTutorial\":false}", string region = null, bool online = false)
         {
@@ -26,15 +26,15 @@ namespace Tests
         [InlineData("us", "", false, true, "Europe", "Europe", "UnlockMapPopup")]
         [InlineData("us", "Europe", false, false, "USA", "USA", null)]
         [InlineData("us", "Europe", true, false, null, "Europe", null)]
-        public void MapSelection_StoredOrRegionMap_OtherLockedUntilUnlocked(string region, string stored, bool unlocked, bool online, string choose, string on, string popup)
+        public void MapSelection_StoredOrRegionMap_OtherLockedUntilUnlocked(string region, string stored, bool unlocked, bool online, string choose, string shownMap, string popup)
         {
             StartAtMapSelection("{\"NeedToPlayTutorial\":false,\"Map\":\"" + stored + "\",\"MapUnlocked\":" + (unlocked ? "true" : "false") + "}", region, online);
             if (choose != null)
             {
                 Do("click " + choose);
             }
-            Assert.True(Get<Toggle>(on).isOn);
-            Assert.Equal(on, Text("MapName"));
+            Assert.True(Get<Toggle>(shownMap).isOn);
+            Assert.Equal(shownMap, Text("MapName"));
             Assert.Equal(popup == null, Get<Button>("Play").interactable);
             foreach (string p in new[] { "UnlockMapPopup", "ConnectToInternetPopup" })
             {

@@ -16,8 +16,8 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 9-19: the game itself, started from the menus (or the debug start) as the host starts it.
-    public class GameJobTests : HostTest
+    // The game itself, started from the menus (or the debug start) as the host starts it.
+    public class GameTests : HostTest
     {
         // A seat of the setup screen: id -1 is an empty seat, difficulty -1 a human.
         protected static string Seat(string name, int avatar, int id, int difficulty = -1)
@@ -98,7 +98,7 @@ namespace Tests
 
         protected static int Cards(Player player) => player.CountTrainCards();
 
-        // ------------------------------------------------------------ job 9
+        // ------------------------------------------------------------ new game
 
         [Fact]
         public void NewGame_SeatsInTurnOrder_FullDeck_NextPlayerPopup_FirstDealOfFour()
@@ -124,7 +124,7 @@ namespace Tests
             NoErrors();
         }
 
-        // ------------------------------------------------------------ job 10
+        // ------------------------------------------------------------ pick train cards
 
         [Fact]
         public void PickCards_TwoCardsJoinTheHand_TurnPassesAndIsSaved()
@@ -161,7 +161,7 @@ namespace Tests
             Assert.Equal(drawn ? 1 : 0, Game.Session.CurrentPlayerIndex);
         }
 
-        // ------------------------------------------------------------ job 11
+        // ------------------------------------------------------------ claim a route
 
         [Fact]
         public void ClaimRoute_LocksWhatCannotBePaid_CardHandSpendsColourThenJokers()
@@ -221,7 +221,7 @@ namespace Tests
             NoErrors();
         }
 
-        // ------------------------------------------------------------ job 12
+        // ------------------------------------------------------------ change objectives
 
         [Fact]
         public void ChangeObjectives_DiscardsTheTwoHeld_DrawsTwoNew()
@@ -237,7 +237,7 @@ namespace Tests
             NoErrors();
         }
 
-        // ------------------------------------------------------------ job 13
+        // ------------------------------------------------------------ computer turn
 
         [Fact]
         public void ComputerTurn_FirstDeal_ThenAMove_AtQuickSpeed()
@@ -294,7 +294,7 @@ namespace Tests
             NoErrors();
         }
 
-        // ------------------------------------------------------------ job 14
+        // ------------------------------------------------------------ objective completed
 
         [Fact]
         public void ObjectiveCompleted_OverOwnRoutes_ScoredWithCoastToCoastAndSpecial_ReplacementsDrawn()
@@ -322,7 +322,7 @@ namespace Tests
             NoErrors();
         }
 
-        // ------------------------------------------------------------ job 15
+        // ------------------------------------------------------------ end of game
 
         [Fact]
         public void EndOfGame_SixthObjective_WinnerStickerAchievementsGameOverScreen_NewGame()
@@ -389,7 +389,7 @@ namespace Tests
             NoErrors();
         }
 
-        // ------------------------------------------------------------ job 16
+        // ------------------------------------------------------------ save and resume
 
         // Objectives come back in the map's card order, not the order they were held in.
         private static string Names(List<DataObjectiveCard> cards) => string.Join(",", cards.Select(o => o.name).OrderBy(n => n, StringComparer.Ordinal));
@@ -452,7 +452,7 @@ namespace Tests
             Assert.Equal((Route("Path_Chicago_Miami").CityA, Route("Path_Chicago_Miami").CityB, CardColor.Blue), (route.CityA, route.CityB, route.CardColor));
         }
 
-        // ------------------------------------------------------------ job 17
+        // ------------------------------------------------------------ tutorial
 
         [Fact]
         public void Tutorial_ScriptedStepsToTheEnd_MarksItDone_GoesToMapSelection()
@@ -507,7 +507,7 @@ namespace Tests
             Assert.Equal(first, Draws(99));
         }
 
-        // ------------------------------------------------------------ job 18
+        // ------------------------------------------------------------ board camera
 
         [Fact]
         public void BoardCamera_ScrollZoom_PanWithInertiaInsideBounds_CityNamesWhileZoomed()
@@ -517,7 +517,7 @@ namespace Tests
             List<City> cities = MapGameView.Instance.ui.Cities;
             Do("scroll up");
             Assert.Equal(GameState.ZoomIn, Game.State);
-            Assert.Equal(MapScenesZoomIn, camera.orthographicSize, 2);
+            Assert.Equal(Host.Scenes.MapScenes.ZoomInSize, camera.orthographicSize, 2);
             Assert.All(cities, c => Assert.True(c.CityName.gameObject.activeSelf));
 
             float x0 = camera.transform.position.x;
@@ -539,9 +539,7 @@ namespace Tests
             NoErrors();
         }
 
-        private const float MapScenesZoomIn = Host.Scenes.MapScenes.ZoomInSize;
-
-        // ------------------------------------------------------------ job 19
+        // ------------------------------------------------------------ debug game
 
         [Fact]
         public void DebugGame_FromLoading_DealsTheDebugPlayers()

@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Tests
 {
-    // Jobs 1-5 and 19: boot, main menu, options, rules, credits, debug build.
-    public class MenuJobTests : HostTest
+    // Boot, main menu, options, rules, credits, debug build.
+    public class MenuTests : HostTest
     {
         [Theory]
         [InlineData(false)]
