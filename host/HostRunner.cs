@@ -408,7 +408,7 @@ namespace Host
             Run(seconds);
         }
 
-        private static bool Board()
+        private static bool BoardShown()
         {
             if (InputManager.Instance == null || !InputManager.Instance.isActiveAndEnabled)
             {
@@ -421,7 +421,7 @@ namespace Host
         // tap NAME: a tap on the board at the object's screen point.
         private static void Tap(string spec)
         {
-            if (!Board())
+            if (!BoardShown())
             {
                 return;
             }
@@ -444,7 +444,7 @@ namespace Host
                 Output("[Host] usage: scroll up|down [NAME]");
                 return;
             }
-            if (!Board())
+            if (!BoardShown())
             {
                 return;
             }
@@ -464,7 +464,7 @@ namespace Host
                 Output("[Host] usage: drag DX DY (pixels)");
                 return;
             }
-            if (!Board())
+            if (!BoardShown())
             {
                 return;
             }
@@ -499,7 +499,7 @@ namespace Host
                 Output("[Host] usage: dragcard COLOR NAME (White, Red, Green, Blue, Yellow, Black, Joker)");
                 return;
             }
-            if (!Board())
+            if (!BoardShown())
             {
                 return;
             }

@@ -252,12 +252,11 @@ namespace Host.Scenes
                 ("Leave", true, 0.9f, "TrainOut"));
             Build.Add<HUDTrainAnimation>(hud.gameObject);
             Build.Add<HudClips>(hud.gameObject).Train = train.gameObject;
-            hud = train;
 
-            ui.Rail = SpriteObject(hud, "HUDRail");
+            ui.Rail = SpriteObject(train, "HUDRail");
             ui.Rail.transform.localPosition = new Vector3(0f, -4.8f, 0f);
 
-            ui.Locomotive = Build.Go("Locomotive", hud).transform;
+            ui.Locomotive = Build.Go("Locomotive", train).transform;
             ui.Locomotive.localPosition = new Vector3(-8.2f, -4.2f, 0f);
             SpriteObject(ui.Locomotive, "LocomotiveBody");
             ui.HUDTokenPortrait = SpriteObject(ui.Locomotive, "LocomotiveToken");
@@ -267,7 +266,7 @@ namespace Host.Scenes
 
             // Wagon deck places along the bottom (index 1 is the first used).
             ui.AnchorWagonDecks = new List<Transform>();
-            Transform anchors = Build.Go("WagonDeckAnchors", hud).transform;
+            Transform anchors = Build.Go("WagonDeckAnchors", train).transform;
             for (int i = 0; i < 10; i++)
             {
                 Transform anchor = Build.Go("WagonDeckAnchor_" + i, anchors).transform;
@@ -276,13 +275,11 @@ namespace Host.Scenes
             }
 
             ui.WagonDecks = new List<WagonDeck>();
-            Transform decks = Build.Go("WagonDecks", hud).transform;
+            Transform decks = Build.Go("WagonDecks", train).transform;
             for (int color = (int)CardColor.White; color <= (int)CardColor.Joker; color++)
             {
                 ui.WagonDecks.Add(BuildWagonDeck(decks, (CardColor)color));
             }
-
-            hud = train.parent;
 
             // Card hands (sit on a deck when the selected route can be paid with its colour).
             ui.CardHands = new List<CardHand>();
